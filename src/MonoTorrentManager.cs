@@ -406,7 +406,7 @@ class MonoTorrentManager
         if (m_torrentEngine != null)
             m_torrentEngine.Dispose();
 
-        foreach (System.Diagnostics.TraceListener listener in System.Diagnostics.Debug.Listeners)
+        foreach (System.Diagnostics.TraceListener listener in System.Diagnostics.Trace.Listeners)
         {
             listener.Flush();
             listener.Close();

@@ -720,6 +720,31 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
         return value;
     }
 
+    public bool TryGetValueAsGuid(string key, out Guid value)
+    {
+        object v;
+
+        if (this.TryGetValue(key, out v))
+        {
+            if (v is string)
+            {
+                value = new Guid((string)v);
+            }
+            else if (v is Guid)
+            {
+                value = (Guid)v;
+            }
+            else
+            {
+                value = new Guid();
+            }
+            return true;
+        }
+
+        value = new Guid();
+        return false;
+    }
+
     public string[] GetValueAsStringArray(string key)
     {
         string[] value;

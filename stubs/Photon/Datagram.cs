@@ -1,0 +1,70 @@
+// Part of the stand-in for the Photon client library: the stand-in's own datagram layout, shared by
+// PhotonPeer and the logging server stand-in.
+using System.Collections.Generic;
+using System.IO;
+
+namespace ExitGames.Client.Photon
+{
+  /// <summary>
+  /// A datagram is its kind, a code, a return code, a debug message (or none), then the parameters,
+  /// each a key and a string value.
+  /// </summary>
+  public static class Datagram
+  {
+    public const byte Connect = 1;
+    public const byte Accept = 2;
+    public const byte Operation = 3;
+    public const byte Response = 4;
+    public const byte Event = 5;
+    public const byte Disconnect = 6;
+
+    public static byte[] Write(byte kind, byte code, Dictionary<byte, object> parameters, short returnCode = 0, string debugMessage = null)
+    {
+      var stream = new MemoryStream();
+      using (var writer = new BinaryWriter(stream))
+      {
+        writer.Write(kind);
+        writer.Write(code);
+        writer.Write(returnCode);
+        writer.Write(debugMessage != null);
+        if (debugMessage != null)
+        {
+          writer.Write(debugMessage);
+        }
+        writer.Write((byte)(parameters == null ? 0 : parameters.Count));
+        foreach (KeyValuePair<byte, object> pair in parameters ?? new Dictionary<byte, object>())
+        {
+          writer.Write(pair.Key);
+          writer.Write((string)pair.Value);
+        }
+      }
+      return stream.ToArray();
+    }
+
+    /// <summary>
+    /// Reads a datagram of any kind into the fields of a response; throws on a malformed one.
+    /// </summary>
+    public static OperationResponse Read(byte[] data, int length, out byte kind)
+    {
+      using (var reader = new BinaryReader(new MemoryStream(data, 0, length)))
+      {
+        kind = reader.ReadByte();
+        var message = new OperationResponse
+        {
+          OperationCode = reader.ReadByte(),
+          ReturnCode = reader.ReadInt16(),
+          Parameters = new Dictionary<byte, object>(),
+        };
+        if (reader.ReadBoolean())
+        {
+          message.DebugMessage = reader.ReadString();
+        }
+        for (int count = reader.ReadByte(); count > 0; count--)
+        {
+          message.Parameters[reader.ReadByte()] = reader.ReadString();
+        }
+        return message;
+      }
+    }
+  }
+}
