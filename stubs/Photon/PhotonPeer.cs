@@ -38,7 +38,7 @@ namespace ExitGames.Client.Photon
         return false;
       }
       int colon = serverAddress.LastIndexOf(':');
-      m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
+      m_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp) { Blocking = false };
       PeerState = PeerStateValue.Connecting;
       m_sinceConnect.Restart();
       try
@@ -75,13 +75,25 @@ namespace ExitGames.Client.Photon
     {
       try
       {
+        SocketError error;
         while (m_socket != null && m_outgoing.Count > 0)
         {
-          m_socket.Send(m_outgoing.Dequeue());
+          byte[] data = m_outgoing.Peek();
+          m_socket.Send(data, 0, data.Length, SocketFlags.None, out error);
+          if (!Done(error))
+          {
+            break;
+          }
+          m_outgoing.Dequeue();
         }
-        while (m_socket != null && m_socket.Poll(0, SelectMode.SelectRead))
+        while (m_socket != null)
         {
-          Dispatch(m_socket.Receive(m_buffer));
+          int length = m_socket.Receive(m_buffer, 0, m_buffer.Length, SocketFlags.None, out error);
+          if (!Done(error))
+          {
+            break;
+          }
+          Dispatch(length);
         }
       }
       catch (SocketException e)
@@ -100,14 +112,24 @@ namespace ExitGames.Client.Photon
     /// </summary>
     public void StopThread()
     {
-      try
+      if (m_socket != null)
       {
-        m_socket?.Send(Datagram.Write(Datagram.Disconnect, 0, null));
-      }
-      catch (SocketException)
-      {
+        byte[] data = Datagram.Write(Datagram.Disconnect, 0, null);
+        m_socket.Send(data, 0, data.Length, SocketFlags.None, out _);
       }
       Close();
+    }
+
+    /// <summary>
+    /// False while the socket would block; throws on a socket error.
+    /// </summary>
+    private static bool Done(SocketError error)
+    {
+      if (error != SocketError.Success && error != SocketError.WouldBlock)
+      {
+        throw new SocketException((int)error);
+      }
+      return error == SocketError.Success;
     }
 
     private void Dispatch(int length)
