@@ -73,7 +73,7 @@ namespace LoggingServerStandIn
         {
           m_clients.Add(from);
         }
-        Send(from, Datagram.Accept, 0);
+        Send(from, Datagram.Accept, 0, null);
       }
       else if (kind == Datagram.Disconnect)
       {
@@ -87,7 +87,7 @@ namespace LoggingServerStandIn
       }
       else if (kind == Datagram.Operation && message.OperationCode == LoggingClientInterface_client.kOpNewsOfTheDay)
       {
-        Send(from, Datagram.Response, LoggingClientInterface_client.kOpNewsOfTheDay);
+        Send(from, Datagram.Response, LoggingClientInterface_client.kOpNewsOfTheDay, m_news);
       }
     }
 
@@ -100,7 +100,7 @@ namespace LoggingServerStandIn
         m_news = news;
         foreach (IPEndPoint client in m_clients)
         {
-          Send(client, Datagram.Event, LoggingClientInterface_client.kEvNewsOfTheDayChanged);
+          Send(client, Datagram.Event, LoggingClientInterface_client.kEvNewsOfTheDayChanged, m_news);
         }
       }
     }
@@ -120,9 +120,13 @@ namespace LoggingServerStandIn
       }
     }
 
-    private void Send(IPEndPoint to, byte kind, byte code)
+    private void Send(IPEndPoint to, byte kind, byte code, string news)
     {
-      var parameters = new Dictionary<byte, object> { { LoggingClientInterface_client.kParamData, m_news } };
+      var parameters = new Dictionary<byte, object>();
+      if (news != null)
+      {
+        parameters[LoggingClientInterface_client.kParamData] = news;
+      }
       byte[] data = Datagram.Write(kind, code, parameters);
       m_socket.Send(data, data.Length, to);
     }

@@ -6,8 +6,7 @@ using System.IO;
 namespace ExitGames.Client.Photon
 {
   /// <summary>
-  /// A datagram is its kind, a code, a return code, a debug message (or none), then the parameters,
-  /// each a key and a string value.
+  /// A datagram is its kind, a code, then the parameters, each a key and a string value.
   /// </summary>
   public static class Datagram
   {
@@ -18,19 +17,13 @@ namespace ExitGames.Client.Photon
     public const byte Event = 5;
     public const byte Disconnect = 6;
 
-    public static byte[] Write(byte kind, byte code, Dictionary<byte, object> parameters, short returnCode = 0, string debugMessage = null)
+    public static byte[] Write(byte kind, byte code, Dictionary<byte, object> parameters)
     {
       var stream = new MemoryStream();
       using (var writer = new BinaryWriter(stream))
       {
         writer.Write(kind);
         writer.Write(code);
-        writer.Write(returnCode);
-        writer.Write(debugMessage != null);
-        if (debugMessage != null)
-        {
-          writer.Write(debugMessage);
-        }
         writer.Write((byte)(parameters == null ? 0 : parameters.Count));
         foreach (KeyValuePair<byte, object> pair in parameters ?? new Dictionary<byte, object>())
         {
@@ -42,7 +35,8 @@ namespace ExitGames.Client.Photon
     }
 
     /// <summary>
-    /// Reads a datagram of any kind into the fields of a response; throws on a malformed one.
+    /// Reads a datagram of any kind into the code and parameters of a response (no error is ever
+    /// sent: ReturnCode 0, no DebugMessage); throws on a malformed one.
     /// </summary>
     public static OperationResponse Read(byte[] data, int length, out byte kind)
     {
@@ -52,13 +46,8 @@ namespace ExitGames.Client.Photon
         var message = new OperationResponse
         {
           OperationCode = reader.ReadByte(),
-          ReturnCode = reader.ReadInt16(),
           Parameters = new Dictionary<byte, object>(),
         };
-        if (reader.ReadBoolean())
-        {
-          message.DebugMessage = reader.ReadString();
-        }
         for (int count = reader.ReadByte(); count > 0; count--)
         {
           message.Parameters[reader.ReadByte()] = reader.ReadString();
