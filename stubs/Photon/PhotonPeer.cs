@@ -29,7 +29,8 @@ namespace ExitGames.Client.Photon
     public PeerStateValue PeerState { get; private set; }
 
     /// <summary>
-    /// Starts connecting to "host:port"; the outcome reaches the listener from Service.
+    /// Starts connecting to "host:port"; the outcome reaches the listener from Service, or at once
+    /// when the host does not resolve.
     /// </summary>
     public bool Connect(string serverAddress, string applicationName)
     {
