@@ -12,6 +12,13 @@ namespace Quavolia.Common.Network
   /// </summary>
   public static class MiniJSON
   {
+    private static readonly KeyValuePair<string, object>[] s_literals =
+    {
+      new KeyValuePair<string, object>("true", true),
+      new KeyValuePair<string, object>("false", false),
+      new KeyValuePair<string, object>("null", null),
+    };
+
     public static object jsonDecode(string json)
     {
       int index = 0;
@@ -83,9 +90,7 @@ namespace Quavolia.Common.Network
       {
         return ParseNumber(json, ref index, out value);
       }
-      foreach (var literal in new[] { new KeyValuePair<string, object>("true", true),
-                                      new KeyValuePair<string, object>("false", false),
-                                      new KeyValuePair<string, object>("null", null) })
+      foreach (var literal in s_literals)
       {
         if (string.CompareOrdinal(json, index, literal.Key, 0, literal.Key.Length) == 0)
         {
