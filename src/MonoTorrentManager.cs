@@ -200,7 +200,14 @@ class MonoTorrentManager
 
         try
         {
-            device.CreatePortMap(new Mapping(Protocol.Udp, m_patchClientPreferences.P2PListenPort, m_patchClientPreferences.P2PListenPort));
+            try
+            {
+                device.CreatePortMap(new Mapping(Protocol.Udp, m_patchClientPreferences.P2PListenPort, m_patchClientPreferences.P2PListenPort));
+            }
+            catch (Exception)
+            {
+                // Mapped already, e.g. by a previous run: the TCP mapping is still made.
+            }
             device.CreatePortMap(new Mapping(Protocol.Tcp, m_patchClientPreferences.P2PListenPort, m_patchClientPreferences.P2PListenPort));
             Debug.Log(string.Format("Create Port Mapping: public={0}, private={1}", m_patchClientPreferences.P2PListenPort, m_patchClientPreferences.P2PListenPort));
 
@@ -388,6 +395,11 @@ class MonoTorrentManager
         {
             return;
         }
+
+        m_uPnPTimer.Dispose();
+        NatUtility.StopDiscovery();
+        NatUtility.DeviceFound -= NatUtility_DeviceFound;
+        NatUtility.DeviceLost -= NatUtility_DeviceLost;
 
         for (int i = 0; i < m_torrents.Count; i++)
         {

@@ -31,9 +31,11 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
     private LoggingClientInterface_client  _loggingClientInterface;
     /// <summary>
     /// Set while a message is being sent. Anything logged during the send re-enters the log
-    /// callback, and this flag keeps it from being queued again.
+    /// callback on the sending thread, and this flag keeps it from being queued again; it is kept
+    /// per thread, so lines that other threads log meanwhile are still queued.
     /// </summary>
-    private bool                        _recursionGuard = false;
+    [ThreadStatic]
+    private static bool                 _recursionGuard;
 
     /// <summary>
     /// Filled from the threaded log callback and drained on the main thread in Update, so every
@@ -257,6 +259,7 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
 
     protected void OnDestroy()
     {
+        Application.RegisterLogCallbackThreaded(null);
         if (_peer != null && _peer.PeerState != PeerStateValue.Disconnected)
         {
             _peer.StopThread();

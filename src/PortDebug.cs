@@ -76,8 +76,7 @@ public static class PortDebug
 
     public static void LogException(System.Exception e)
     {
-        // With UnityLogger the "Exception" text is not printed, because that Error overload only
-        // uses a message that is a UnityEngine.Object, as context.
-        m_loggerInstance.Error("Exception", e);
+        // No message: as with UnityEngine.Debug.LogException, only the exception is logged.
+        m_loggerInstance.Error(null, e);
     }
 }

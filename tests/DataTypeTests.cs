@@ -1,4 +1,7 @@
 using System;
+using System.Linq;
+using System.Collections.Concurrent;
+using System.Threading;
 using AnimationOrTween;
 using Quavolia.Common.Network;
 using Quavolia.SotA.Operations;
@@ -85,6 +88,21 @@ public class DataTypeTests
             Assert.Equal(ids[0].Substring(8, 8), ids[i].Substring(8, 8));
             if (i % 2 == 1)
                 Assert.Equal(unchecked(Convert.ToUInt32(ids[i - 1].Substring(16), 16) + 1), Convert.ToUInt32(ids[i].Substring(16), 16));
+        }
+    }
+
+    [Fact]
+    public void GenerateNewIdOnConcurrentThreadsGivesDistinctIds()
+    {
+        foreach (Func<string> generate in new Func<string>[] { () => MongoObjectId.GenerateNewId().Id, () => InventoryId.GenerateNewId().Id })
+        {
+            var ids = new ConcurrentBag<string>();
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() => { for (int i = 0; i < 25000; i++) ids.Add(generate()); })).ToList();
+            threads.ForEach(thread => thread.Start());
+            threads.ForEach(thread => thread.Join());
+
+            Assert.Equal(ids.Count, ids.Distinct().Count());
+            Assert.All(ids, id => Assert.Matches("^[0-9a-f]{24}$", id));
         }
     }
 

@@ -14,6 +14,7 @@ public class JsonPropertyBagTests
     {
         public string Name;
         public double Level;
+        public int Count;
         public int Rank { get; set; }
     }
 
@@ -137,8 +138,8 @@ public class JsonPropertyBagTests
     [Fact]
     public void DeserializeToAndConvertFromMapPublicMembers()
     {
-        var target = new JSONPropertyBag("{\"Name\":\"n\",\"Other\":1}").DeserializeTo(new Target { Level = 3 });
-        Assert.Equal(("n", 3.0), (target.Name, target.Level));
+        var target = new JSONPropertyBag("{\"Name\":\"n\",\"Count\":4,\"Other\":1}").DeserializeTo(new Target { Level = 3 });
+        Assert.Equal(("n", 3.0, 4), (target.Name, target.Level, target.Count));
 
         var bag = JSONPropertyBag.ConvertFrom(new Target { Name = "m", Level = 2, Rank = 5 });
         Assert.Equal(("m", 2.0, 5), (bag.GetValueAsString("Name"), bag.GetValueAsDouble("Level"), bag.GetValueAsInt32("Rank")));

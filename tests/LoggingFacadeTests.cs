@@ -39,18 +39,19 @@ public class LoggingFacadeTests
   }
 
   [Fact]
-  public void UnityLogger_ExceptionOverloadsLogTheMessageFirstExceptForError()
+  public void UnityLogger_ExceptionOverloadsLogTheMessageFirst()
   {
     var logger = new UnityLogger();
     using (var log = new LogCapture())
     {
       logger.Debug("context", new Exception("first"));
       logger.Debug(null, new Exception("second"));
-      logger.Error("not printed", new Exception("third"));
+      logger.Error("failed", new Exception("third"));
 
       Assert.Equal(new[]
       {
-        ("context", LogType.Log), ("first", LogType.Exception), ("second", LogType.Exception), ("third", LogType.Exception),
+        ("context", LogType.Log), ("first", LogType.Exception), ("second", LogType.Exception), ("failed", LogType.Error),
+        ("third", LogType.Exception),
       }, log.Entries.ConvertAll(e => (e.Condition, e.Type)));
     }
   }

@@ -16,6 +16,7 @@ public class PatchTorrentTests : IDisposable
     private readonly TextWriter m_oldOut = Console.Out;
     private readonly StringWriter m_log = new StringWriter();
     private readonly RuntimePlatform m_oldPlatform = Application.platform;
+    private readonly List<MonoTorrentManager> m_patchers = new List<MonoTorrentManager>();
     private static readonly byte[] Data = Enumerable.Range(0, 64).Select(i => (byte)(i * 7)).ToArray();
 
     public PatchTorrentTests()
@@ -26,6 +27,7 @@ public class PatchTorrentTests : IDisposable
 
     public void Dispose()
     {
+        m_patchers.ForEach(patcher => patcher.Shutdown());
         Console.SetOut(m_oldOut);
         Application.platform = m_oldPlatform;
         Directory.Delete(m_dir, true);
@@ -74,6 +76,7 @@ public class PatchTorrentTests : IDisposable
     {
         var patcher = new MonoTorrentManager(new PatchClientPreferences { UseBitTorrent = useBitTorrent });
         patcher.Start(Path.Combine(m_dir, "dht.nodes"), m_dir);
+        m_patchers.Add(patcher);
         return patcher;
     }
 
@@ -89,6 +92,8 @@ public class PatchTorrentTests : IDisposable
         INatDevice router = null;
         EventHandler<DeviceEventArgs> found = (sender, e) => router = e.Device;
         NatUtility.DeviceFound += found;
+        NatUtility.StartDiscovery();
+        router.CreatePortMap(new Mapping(Protocol.Udp, 39123, 39123));
         patcher.Start(nodeFile, folder);
         NatUtility.DeviceFound -= found;
         File.Delete(nodeFile);
@@ -105,9 +110,12 @@ public class PatchTorrentTests : IDisposable
         Assert.False(patcher.PollWatchedTorrent());
 
         patcher.Shutdown();
+        m_log.GetStringBuilder().Clear();
+        NatUtility.StartDiscovery();
 
         Assert.Equal(TorrentState.Stopped, patcher.WatchedTorrent.State);
         Assert.Equal(nodes, File.ReadAllBytes(nodeFile));
+        Assert.DoesNotContain("NAT Device found", m_log.ToString());
     }
 
     [Fact]

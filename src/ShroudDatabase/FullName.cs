@@ -93,6 +93,8 @@ namespace ShroudDatabase
 		/// <param name="obj">Object.</param>
 		public override bool Equals(object obj)
 		{
+			if (!(obj is FullName))
+				return false;
 			return ((FullName)obj) == this;
 		}
 

@@ -101,10 +101,10 @@ namespace ShroudDatabase
 		
 		public static MongoObjectId GenerateNewId()
 		{
-			var id = _Builder;
+			var id = new StringBuilder(_Builder.ToString());
 			uint unixTime = DateTimeToUnixTimestamp(DateTime.UtcNow);
 			
-			// Pack binary data to builder (not thread-safe)
+			// Pack binary data to this call's own copy of the builder
 			InsertByteToBuffer(id, 0, (byte)(unixTime >> 24));
 			InsertByteToBuffer(id, 2, (byte)(unixTime >> 16));
 			InsertByteToBuffer(id, 4, (byte)(unixTime >> 8));
@@ -134,6 +134,8 @@ namespace ShroudDatabase
 
 		public override bool Equals(object obj)
 		{
+			if (!(obj is MongoObjectId))
+				return false;
 			var rhs = (MongoObjectId)obj;
 			return Id == rhs.Id;
 		}

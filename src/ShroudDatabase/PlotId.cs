@@ -33,6 +33,8 @@ namespace ShroudDatabase
 		
 		public override bool Equals(object obj)
 		{
+			if (!(obj is PlotId))
+				return false;
 			PlotId rhs = (PlotId)obj;
 			return this.Id == rhs.Id;
 		}

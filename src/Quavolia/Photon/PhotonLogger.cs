@@ -112,8 +112,11 @@ namespace Quavolia.Photon
         {
             if (IsErrorEnabled)
             {
-                // The message is never printed. It is passed as context only when it is a
-                // UnityEngine.Object; otherwise the context is null.
+                if (message != null)
+                {
+                    UnityEngine.Debug.LogError(message);
+                }
+                // The message is also the exception's context when it is a UnityEngine.Object.
                 UnityEngine.Debug.LogException(exception, message as UnityEngine.Object);
             }
         }

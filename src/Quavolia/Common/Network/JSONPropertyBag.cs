@@ -147,7 +147,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
     bool ICollection<KeyValuePair<string, object>>.Contains(KeyValuePair<string, object> item) 
     {
-        return m_properties.ContainsKey(item.Key) && GetValue(item.Key) == item.Value;
+        return m_properties.ContainsKey(item.Key) && Equals(GetValue(item.Key), item.Value);
     }
 
     void ICollection<KeyValuePair<string, object>>.CopyTo(KeyValuePair<string, object>[] array, int arrayIndex) 
@@ -158,7 +158,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
     bool ICollection<KeyValuePair<string, object>>.Remove(KeyValuePair<string, object> item) 
     {
-        return m_properties.Remove(item.Key);
+        return ((ICollection<KeyValuePair<string, object>>)this).Contains(item) && m_properties.Remove(item.Key);
     }
 
     public object this[string key]
@@ -209,7 +209,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             return 0;
 
         if (v is string)
-            return double.Parse((string)v);
+            return double.Parse((string)v, CultureInfo.InvariantCulture);
 
         if (v is double)
             return (double)v;
@@ -667,7 +667,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
         if (this.TryGetValue(key, out v))
         {
             if (v is string)
-                return float.TryParse((string)v, out value);
+                return float.TryParse((string)v, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
 
             if (v is double)
                 value = (float)(double)v;
@@ -698,7 +698,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
         if (this.TryGetValue(key, out v))
         {
             if (v is string)
-                return double.TryParse((string)v, out value);
+                return double.TryParse((string)v, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out value);
 
             if (v is double)
                 value = (double)v;
@@ -1126,12 +1126,12 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
         if (this.TryGetValue(key, out v))
         {
-            IList vAsArray = (IList)v;
+            IList vAsArray = v as IList;
 
             if (vAsArray == null)
             {
                 value = null;
-                return true;
+                return v == null;
             }
 
             value = new DateTime[vAsArray.Count];
@@ -1173,12 +1173,12 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
         if (this.TryGetValue(key, out v))
         {
-            IList vAsArray = (IList)v;
+            IList vAsArray = v as IList;
 
             if (vAsArray == null)
             {
                 value = null;
-                return true;
+                return v == null;
             }
             value = new Guid[vAsArray.Count];
 
@@ -1219,12 +1219,12 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
         if (this.TryGetValue(key, out v))
         {
-            IList vAsArray = (IList)v;
+            IList vAsArray = v as IList;
 
             if (vAsArray == null)
             {
                 value = null;
-                return true;
+                return v == null;
             }
             value = new DataBuffer[vAsArray.Count];
 
@@ -1468,6 +1468,10 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             object value;
             if (this.TryGetValue(fi.Name, out value))
             {
+                // Decoded JSON numbers are doubles; a field of another number type takes them converted.
+                Type field_type = Nullable.GetUnderlyingType(fi.FieldType) ?? fi.FieldType;
+                if (value is double && field_type.IsPrimitive)
+                    value = Convert.ChangeType(value, field_type);
                 fi.SetValue(Target, value);
             }
         }

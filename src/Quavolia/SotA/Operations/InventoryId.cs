@@ -90,10 +90,10 @@ namespace Quavolia.SotA.Operations
 		
 		public static InventoryId GenerateNewId()
 		{
-			var id = _Builder;
+			var id = new StringBuilder(_Builder.ToString());
 			uint unixTime = DateTimeToUnixTimestamp(DateTime.UtcNow);
 			
-			// Pack binary data to builder (not thread-safe)
+			// Pack binary data to this call's own copy of the builder
 			InsertByteToBuffer(id, 0, (byte)(unixTime >> 24));
 			InsertByteToBuffer(id, 2, (byte)(unixTime >> 16));
 			InsertByteToBuffer(id, 4, (byte)(unixTime >> 8));
@@ -123,6 +123,8 @@ namespace Quavolia.SotA.Operations
 
 		public override bool Equals(object obj)
 		{
+			if (!(obj is InventoryId))
+				return false;
 			var rhs = (InventoryId)obj;
 			return Id == rhs.Id;
 		}
