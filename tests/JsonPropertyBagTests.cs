@@ -44,7 +44,7 @@ public class JsonPropertyBagTests
         var date = new DateTime(2021, 6, 7, 8, 9, 10, 11, DateTimeKind.Utc);
         var span = new TimeSpan(3, 4, 5, 6, 7);
         var bag = new JSONPropertyBag { { "c", 'z' }, { "d", date }, { "ts", span }, { "g", new Guid(G) }, { "e", Buy },
-            { "buf", new DataBuffer(new byte[] { 7, 8 }) } };
+            { "buf", new DataBuffer(new byte[] { 7, 8 }) }, { "bufs", new[] { new DataBuffer(new byte[] { 9 }) } }, { "neg", -span } };
 
         var back = new JSONPropertyBag(bag.ToString());
 
@@ -52,6 +52,8 @@ public class JsonPropertyBagTests
         Assert.Equal(('z', date, span, new Guid(G), Buy), (back.GetValueAsChar("c"), back.GetValueAsDateTime("d"),
             back.GetValueAsTimeSpan("ts"), back.GetValueAsGuid("g"), back.GetValueAsEnum<MerchantTransactionType>("e")));
         Assert.Equal(new byte[] { 7, 8 }, back.GetValueAsDataBuffer("buf").ToArray());
+        Assert.Equal(new byte[] { 9 }, back.GetValueAsDataBufferArray("bufs")[0].ToArray());
+        Assert.Equal(-span, back.GetValueAsTimeSpan("neg"));
     }
 
     [Fact]

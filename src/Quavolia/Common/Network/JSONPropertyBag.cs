@@ -1071,7 +1071,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             {
                 try
                 {
-                    string[] s = ((string)v).Split('.');
+                    string[] s = ((string)v).TrimStart('-').Split('.');
 
                     int days = 0;
                     string last = s[s.Length - 1];
@@ -1090,6 +1090,8 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
                     value = new TimeSpan(days, int.Parse(s[0]), int.Parse(s[1]),
                         int.Parse(s[2])).Add(new TimeSpan(milliseconds));
+                    if (((string)v).StartsWith("-"))
+                        value = value.Negate();
                 }
                 catch (Exception)
                 {
@@ -1243,6 +1245,10 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
                     if (byteCol != null)
                     {
                         value[i] = new DataBuffer(byteCol);
+                    }
+                    else if (vAsArray[i] is IList)
+                    {
+                        value[i] = new DataBuffer(Array.ConvertAll(new ArrayList((IList)vAsArray[i]).ToArray(), n => (byte)ConvertObjectToNumber(n)));
                     }
                 }
             }
