@@ -46,7 +46,3 @@ namespace AnimationOrTween
 		OnSelectFalse,
 	}
 }
-
-internal class PlaceholderClass
-{
-}
