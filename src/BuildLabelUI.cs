@@ -20,11 +20,10 @@ public class BuildLabelUI : MonoBehaviour
       var prefix = "SotA.PreAlpha.";
       // Label layout is SotA.PreAlpha.<Platform>.<Bit>.<Build>.Date.<Date>.
       var versioning = GameVersion.Platform + "." + GameVersion.Bit + "." + GameVersion.Build + ".Date." + GameVersion.Date;
-      var finalResult = string.Empty;
-      finalResult = prefix + versioning;
+      var finalResult = prefix + versioning;
 
       // If we are committing to source control the build number becomes "0"
-      if (GameVersion.Build.ToString() == "0")
+      if (GameVersion.Build == 0)
       {
         // An empty string hides the label text without disabling the component.
         finalResult = string.Empty;

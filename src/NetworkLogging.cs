@@ -111,8 +111,7 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
 
         if (!_loggingClientInterface.RcvOperationResponse(this, inMessage))
         {
-            string str = "OnOperationResponse: UNKNOWN OpCode: " + inMessage.OpCode;
-            _log.Warn(str);
+            _log.Warn("OnOperationResponse: UNKNOWN OpCode: " + inMessage.OpCode);
         }
     }
 
@@ -209,7 +208,7 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
         // Resolved once, at startup. If resolution fails or finds no IPv4 address, the host name
         // is used as given.
         _serverAddress = ResolveHost(kDefaultAddress) + ":5057";
-        _peer = new PhotonPeer((IPhotonPeerListener)this, ConnectionProtocol.Udp);
+        _peer = new PhotonPeer(this, ConnectionProtocol.Udp);
         // In milliseconds: 30 seconds.
         _peer.DisconnectTimeout = 30 * 1000;
         // We want to limit how much network activity can happen.
@@ -313,12 +312,10 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
         try
         {
             IPAddress[] ipAddresses = Dns.GetHostAddresses(hostString);
+            foreach (IPAddress ipAddr in ipAddresses)
             {
-                foreach (IPAddress ipAddr in ipAddresses)
-                {
-                    if (ipAddr != null && ipAddr.AddressFamily == AddressFamily.InterNetwork)
-                        return ipAddr.ToString();
-                }
+                if (ipAddr != null && ipAddr.AddressFamily == AddressFamily.InterNetwork)
+                    return ipAddr.ToString();
             }
         }
         catch (Exception ex)

@@ -206,9 +206,9 @@ namespace Quavolia.Common.Network
 					if (objList[i] == null)
 						value[i] = null;
 					else if (objList[i] is string)
-						value[i] = (MongoObjectId?)new MongoObjectId((string)objList[i]);
+						value[i] = new MongoObjectId((string)objList[i]);
 					else if (objList[i] is MongoObjectId)
-						value[i] = (MongoObjectId?)(MongoObjectId)objList[i];
+						value[i] = (MongoObjectId)objList[i];
 					else if (objList[i] is MongoObjectId?)
 						value[i] = (MongoObjectId?)objList[i];
 					else

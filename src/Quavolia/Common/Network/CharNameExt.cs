@@ -45,8 +45,7 @@ namespace Quavolia.Common.Network
 		public static bool TryGetValueAsCharNameArray(this JSONPropertyBag Owner, string key,
 		                                               out CharName[] value)
 		{
-			value = null;
-			return Owner.TryGetValueAsArray<CharName>(key, (obj) => { return _CharNameFromString(obj); }, out value);
+			return Owner.TryGetValueAsArray<CharName>(key, _CharNameFromString, out value);
 		}
 
 		public static CharName[] GetValueAsCharNameArray(this JSONPropertyBag Owner, string key)

@@ -1,5 +1,3 @@
-#if NOT_UNITY3D
-#endif
 using System;
 using System.Collections.Generic;
 using System.Collections;
@@ -270,7 +268,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
             if (this.TryGetValueAsByteArray(key, out byteArray))
             {
-                value = new DataBuffer((ICollection<byte>)byteArray);
+                value = new DataBuffer(byteArray);
                 return true;
             }
         }
@@ -1342,7 +1340,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             }
             else
             {
-                value = (T)Convert(v);
+                value = Convert(v);
             }
             return true;
         }

@@ -64,7 +64,6 @@ namespace Quavolia.Common.Network
 		public static bool TryGetValueAsMerchantShelfItemArray(this JSONPropertyBag Owner, string key,
 		                                               out MerchantShelfItem[] value)
 		{
-			value = null;
 			return Owner.TryGetValueAsArray<MerchantShelfItem>(key, 
 			                                                _MerchantShelfItemFromString, out value);
 		}

@@ -63,7 +63,6 @@ namespace Quavolia.Common.Network
 		public static bool TryGetValueAsMerchantTransactionItemArray(this JSONPropertyBag Owner, string key,
 		                                               out MerchantTransactionItem[] value)
 		{
-			value = null;
 			return Owner.TryGetValueAsArray<MerchantTransactionItem>(key, _MerchantTransactionItemFromString, out value);
 		}
 
