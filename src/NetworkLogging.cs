@@ -1,8 +1,8 @@
 using ExitGames.Client.Photon;
 using Quavolia.Common.Network;
 using Quavolia.Photon;
-using Quavolia.SotA;
 using Quavolia.SotA.LoggingServer;
+using Quavolia.SotA.Operations;
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -223,7 +223,7 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
         PortDebug.Log(string.Format("{0}, LocalTime={1}, Patch={2}",
             BuildLabelUI.LabelText,
             DateTime.Now,
-            "disco-banana.1"));
+            AuthParameter.PatchVersion));
     }
 
     void Update()
@@ -381,10 +381,10 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
     /// </summary>
     private void HandleServerMessagesChanged(JSONPropertyBag Data)
     {
-        JSONPropertyBag[] newData = Data.GetValueAsJSONPropertyBagArray("m");
+        JSONPropertyBag[] newData = Data.GetValueAsJSONPropertyBagArray(MessageOfTheDayParameter.kMessagesPropertyKey);
         if (newData == null)
             newData = new JSONPropertyBag[0];
-        JSONPropertyBag[] oldData = this.ServerMessages.GetValueAsJSONPropertyBagArray("m");
+        JSONPropertyBag[] oldData = this.ServerMessages.GetValueAsJSONPropertyBagArray(MessageOfTheDayParameter.kMessagesPropertyKey);
         if (oldData == null)
             oldData = new JSONPropertyBag[0];
         
@@ -397,11 +397,11 @@ class NetworkLogging : MonoBehaviour, LoggingClientInterface_client.IEvent, Logg
                 bool changed = false;
                 for (int i = 0; i < oldData.Length && !changed; ++i)
                 {
-                    string oldID = oldData[i].GetValueAsString("t");
+                    string oldID = oldData[i].GetValueAsString(MessageOfTheDayParameter.kTextPropertyKey);
                     bool found = false;
                     for (int j = 0; j < newData.Length; ++j)
                     {
-                        string newID = newData[j].GetValueAsString("t");
+                        string newID = newData[j].GetValueAsString(MessageOfTheDayParameter.kTextPropertyKey);
                         if (oldID == newID)
                         {
                             found = true;
