@@ -61,9 +61,9 @@ public class UITheme : MonoBehaviour
   /// <summary>
   /// Returns a theme font based on name.
   /// </summary>
-  public FontStyle GetFont(string nName)
+  public FontStyle GetFont(string name)
   {
-    string lower = nName.ToLower();
+    string lower = name.ToLower();
 
     // Check runtime first
     if (Application.isPlaying)
@@ -88,7 +88,7 @@ public class UITheme : MonoBehaviour
     }
 
     // Font with specified name not found.
-    PortDebug.LogError(string.Format("Font {0} not found in theme.", nName));
+    PortDebug.LogError(string.Format("Font {0} not found in theme.", name));
     // Callers treat null as "use the default font".
     return null;
   }

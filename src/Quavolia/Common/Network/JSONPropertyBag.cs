@@ -248,11 +248,11 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
         if (this.TryGetValue(key, out v))
         {
-            DataBuffer T = v as DataBuffer;
+            DataBuffer buffer = v as DataBuffer;
 
-            if (T != null)
+            if (buffer != null)
             {
-                value = new DataBuffer(T);
+                value = new DataBuffer(buffer);
                 return true;
             }
 
@@ -291,27 +291,27 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
         if (this.TryGetValue(key, out v))
         {
-            JSONPropertyBag T = v as JSONPropertyBag;
+            JSONPropertyBag bag = v as JSONPropertyBag;
 
-            if (T != null)
+            if (bag != null)
             {
-                value = new JSONPropertyBag(T.m_properties);
+                value = new JSONPropertyBag(bag.m_properties);
                 return true;
             }
 
-            string StrT = v as string;
+            string text = v as string;
 
-            if (StrT != null)
+            if (text != null)
             {
-                value = (JSONPropertyBag)StrT;
+                value = (JSONPropertyBag)text;
                 return true;
             }
 
-            IEnumerable<KeyValuePair<string, object>> ieT = v as IEnumerable<KeyValuePair<string, object>>;
+            IEnumerable<KeyValuePair<string, object>> pairs = v as IEnumerable<KeyValuePair<string, object>>;
 
-            if (ieT != null)
+            if (pairs != null)
             {
-                value = new JSONPropertyBag(ieT);
+                value = new JSONPropertyBag(pairs);
                 return true;
             }
         }
@@ -911,13 +911,13 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
 
     public bool TryGetValueAsByteArray(string key, out byte[] value)
     {
-        DataBuffer value1 = this.GetValue(key) as DataBuffer;
+        DataBuffer buffer = this.GetValue(key) as DataBuffer;
 
-        if (value1 != null)
+        if (buffer != null)
         {
-            value = new byte[value1.Length];
-            value1.Seek(0, System.IO.SeekOrigin.Begin);
-            value1.Read(value, 0, value.Length);
+            value = new byte[buffer.Length];
+            buffer.Seek(0, System.IO.SeekOrigin.Begin);
+            buffer.Read(value, 0, value.Length);
             return true;
         }
 
@@ -1004,7 +1004,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
         }, out value);
     }
 
-    private DateTime DateTime_Parse(string s)
+    private DateTime ParseDateTime(string s)
     {
         return DateTime.Parse(s, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AllowInnerWhite | DateTimeStyles.AllowLeadingWhite | DateTimeStyles.AllowTrailingWhite | DateTimeStyles.AssumeUniversal);
     }
@@ -1028,7 +1028,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             {
                 try
                 {
-                    value = DateTime_Parse((string)v);
+                    value = ParseDateTime((string)v);
                 }
                 catch (Exception)
                 {
@@ -1140,7 +1140,7 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
             {
                 if (vAsArray[i] is string)
                 {
-                    value[i] = DateTime_Parse((string)vAsArray[i]);
+                    value[i] = ParseDateTime((string)vAsArray[i]);
                 }
                 else if (vAsArray[i] is DateTime)
                 {
@@ -1313,8 +1313,8 @@ public partial class JSONPropertyBag : IEnumerable<KeyValuePair<string, object>>
                 vAsInt = Convert.ToInt32(v);
             }
 
-            Object vAsInt32 = Convert.ChangeType(vAsInt, Enum.GetUnderlyingType(typeof(T)));
-            value = (T)Enum.ToObject(typeof(T), vAsInt32);
+            Object vAsUnderlying = Convert.ChangeType(vAsInt, Enum.GetUnderlyingType(typeof(T)));
+            value = (T)Enum.ToObject(typeof(T), vAsUnderlying);
         }
         return value;
     }
