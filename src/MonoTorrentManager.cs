@@ -5,7 +5,6 @@ using MonoTorrent.Common;
 using MonoTorrent.Dht;
 using MonoTorrent.Dht.Listeners;
 using MonoTorrent;
-using System.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;

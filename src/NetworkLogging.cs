@@ -10,7 +10,6 @@ using System.Net.Sockets;
 using System.Text;
 using UnityEngine;
 using DateTime = System.DateTime;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Forwards Unity log output to the logging server over Photon UDP. Lines are queued from the log

@@ -4,7 +4,6 @@
 
 using Quavolia.Photon;
 using System;
-using UnityEngine;
 
 public static class PortDebug
 {

@@ -1,5 +1,3 @@
-using System;
-
 namespace ShroudDatabase
 {
 	using StringComparison = System.StringComparison;

@@ -1,11 +1,8 @@
 using System;
-using System.Linq;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
-using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
-using System.Xml.Schema;
 using Quavolia.Common;
 
 namespace ShroudDatabase

@@ -1,5 +1,3 @@
-using ShroudDatabase;
-
 namespace ShroudDatabase
 {
   /// <summary>

@@ -1,5 +1,4 @@
 using System;
-using ShroudDatabase;
 
 namespace ShroudDatabase
 {

@@ -1,5 +1,4 @@
 using ShroudDatabase;
-using Quavolia.SotA.Operations;
 
 namespace Quavolia.Common.Network
 {

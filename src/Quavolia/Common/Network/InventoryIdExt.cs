@@ -1,11 +1,8 @@
-using ShroudDatabase;
 using Quavolia.SotA.Operations;
 
 
 namespace Quavolia.Common.Network
 {
-	using System.Collections.Generic;
-
 	public static class InventoryIdExt
 	{
 		static System.Converter<object, InventoryId> _InventoryIdFromObject =

@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Collections;
-using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
-using System.IO;
 
 #if UNITY3D
 using UnityEngine;

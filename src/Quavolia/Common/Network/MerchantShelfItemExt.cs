@@ -1,5 +1,4 @@
 using System;
-using ShroudDatabase;
 using Quavolia.SotA.Operations;
 
 namespace Quavolia.Common.Network

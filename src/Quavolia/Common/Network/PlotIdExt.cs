@@ -1,5 +1,4 @@
 using ShroudDatabase;
-using Quavolia.Common.Network;
 
 namespace Quavolia.Common.Network
 {

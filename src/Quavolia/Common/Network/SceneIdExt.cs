@@ -1,6 +1,4 @@
-using System;
 using ShroudDatabase;
-using Quavolia.Common.Network;
 
 namespace Quavolia.Common.Network
 {

@@ -1,6 +1,5 @@
 using System;
 using ShroudDatabase;
-using Quavolia.SotA.Operations;
 using Quavolia.Common.Network;
 
 namespace Quavolia.SotA.Operations
