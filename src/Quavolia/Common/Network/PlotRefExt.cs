@@ -68,13 +68,11 @@ namespace Quavolia.Common.Network
     /// </summary>
     public static PlotRef FromJSON(JSONPropertyBag Bag)
     {
-      var value = new PlotRef(
+      return new PlotRef(
         Bag.GetValueAsSceneId(kSceneIdKey),
         Bag.GetValueAsPlotId(kPlotIdKey),
         Bag.GetValueAsMongoObjectId(kUserIdKey)
         );
-
-      return value;
     }
 
     /// <summary>

@@ -1,7 +1,7 @@
 namespace Quavolia.SotA.Operations
 {
   /// <summary>
-  /// Explicit values 0 to 3, despite the file name.
+  /// Explicit values 0 to 3.
   /// </summary>
   public enum TradeRequestAnswer
   {
