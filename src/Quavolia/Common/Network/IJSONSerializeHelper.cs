@@ -5,7 +5,7 @@ namespace Quavolia.Common.Network
   /// special encoding when handled by Photon serialization.
   /// 
   /// Any entity with structure that needs to be sent over the network should 
-  /// be flagged with IJSONSerilalizeHelper.
+  /// be flagged with IJSONSerializeHelper.
   /// </summary>
   public interface IJSONSerializeHelper
   {
